@@ -1,0 +1,59 @@
+using System;
+using Xamarin.Forms;
+using Plugin.Connectivity;
+using LoopbackSDK;
+using Plugin.FirebasePushNotification;
+using Utility;
+using Plugin.Share.Abstractions;
+using Plugin.Share;
+
+namespace EmergencyAlert
+{
+    public partial class NewsDetailPage : ContentPage
+    {
+        NewsViewModel CurrentNewsVm;
+        public NewsDetailPage(NewsViewModel news)
+        {
+            InitializeComponent();
+            init();
+            CurrentNewsVm = news;
+            BindingContext = CurrentNewsVm;
+            // ImageUrl equal to SERVER_URL means the news item had no image path of its own.
+            CurrentNewsVm.ImageVisible = CurrentNewsVm.ImageUrl != Constant.SERVER_URL ? true : false;
+            ShareClicked.GestureRecognizers.Add(new TapGestureRecognizer()
+            {
+                Command = new Command(() =>
+                {
+                    ShareBtnClicked();
+                })
+            });
+            // Like the list page, this adds one more handler for each detail page that is built.
+            CrossFirebasePushNotification.Current.OnNotificationReceived += async (s, p) =>
+            {
+                try
+                {
+                    await BusinessLogic.SharedInstance().FetchAlertsAsync();
+                    TitleBar.Refresh().DoNotWait();
+                }
+                catch (Exception)
+                {
+                }
+            };
+        }
+
+        protected async override void OnAppearing()
+        {
+            await BusinessLogic.SharedInstance().FetchAlertsAsync();
+            TitleBar.Refresh().DoNotWait();
+            base.OnAppearing();
+        }
+
+        void init()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+            TitleBar.Init(this, i18n.AppResources.NEWS_DETAIL, true);
+
+        }
+
+    }
+}
