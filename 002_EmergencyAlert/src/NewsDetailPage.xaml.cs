@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Plugin.Connectivity;
 using LoopbackSDK;
 using Plugin.FirebasePushNotification;
-using Utility;
 using Plugin.Share.Abstractions;
 using Plugin.Share;
 
@@ -53,6 +52,19 @@ namespace EmergencyAlert
             NavigationPage.SetHasNavigationBar(this, false);
             TitleBar.Init(this, i18n.AppResources.NEWS_DETAIL, true);
 
+        }
+
+        /// <summary>
+        /// Shares the item's title, content and link through the platform's share sheet.
+        /// </summary>
+        void ShareBtnClicked()
+        {
+            CrossShare.Current.Share(new ShareMessage
+            {
+                Title = CurrentNewsVm.NewsTitle,
+                Text = CurrentNewsVm.NewsContent,
+                Url = CurrentNewsVm.ImageUrl
+            }).DoNotWait();
         }
 
     }
