@@ -90,7 +90,7 @@ namespace EmergencyAlert
                             var alert = await App.Database.GetAlertByIdAsync(a.id);
                             if (alert == null)
                             {
-                                App.Database.CreateAlertAsync(a).DoNotWait();
+                                await App.Database.CreateAlertAsync(a);
                             }
                             else if (DateTime.Compare(a.lastUpdated, alert.lastUpdated) > 0)
                             {

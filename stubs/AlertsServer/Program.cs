@@ -58,13 +58,14 @@ namespace AlertsServer
 		}
 
 		/// <summary>
-		/// Adds the item, or replaces the one with its id; an item without an id gets the next one.
+		/// Adds the item, or replaces the one with its id; an item without an id (or id 0) gets the
+		/// next one.
 		/// </summary>
 		public JsonObject Save(string name, string idField, JsonObject item)
 		{
 			lock (collections) {
 				var items = Collection(name);
-				if (item[idField] == null)
+				if (item[idField] == null || (int)item[idField] == 0)
 					item[idField] = items.Count == 0 ? 1 : items.Max(i => (int)i[idField]) + 1;
 				items.RemoveAll(i => (int)i[idField] == (int)item[idField]);
 				items.Add(item);

@@ -45,7 +45,6 @@ namespace PhoneStandIn
 			Directory.CreateDirectory(dataFolder);
 			Screen = screen;
 			context = new MainThreadContext(this);
-			SynchronizationContext.SetSynchronizationContext(context);
 			Device.PlatformServices = this;
 			DependencyService.Register<ISystemResourcesProvider, SystemResources>();
 			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => dialogs.Add(alert));
@@ -57,8 +56,10 @@ namespace PhoneStandIn
 		public string Start(Application application)
 		{
 			app = application;
-			app.SendStart();
-			return Show();
+			return OnMainThread(() => {
+				app.SendStart();
+				return Show();
+			});
 		}
 
 		/// <summary>
@@ -71,6 +72,11 @@ namespace PhoneStandIn
 			string verb = command.Trim().Split(' ')[0];
 			string text = command.Trim().Substring(verb.Length).Trim();
 			Screen.WriteLine("> " + command.Trim());
+			return OnMainThread(() => RunCommand(verb, text));
+		}
+
+		string RunCommand(string verb, string text)
+		{
 			RunSafely(() => {
 				switch (verb) {
 				case "tap":
@@ -98,6 +104,20 @@ namespace PhoneStandIn
 			return Show();
 		}
 
+		/// <summary>
+		/// The calling thread is the app's main thread while the phone works on it.
+		/// </summary>
+		string OnMainThread(Func<string> work)
+		{
+			var previous = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(context);
+			try {
+				return work();
+			} finally {
+				SynchronizationContext.SetSynchronizationContext(previous);
+			}
+		}
+
 		string Show()
 		{
 			Settle();
@@ -122,8 +142,9 @@ namespace PhoneStandIn
 					RunSafely(action);
 					continue;
 				}
-				var waited = DateTime.UtcNow - started;
-				if (context.Pending > 0 ? waited.TotalSeconds < 30 : UserDialogs.Instance.IsLoading && waited.TotalSeconds < 5)
+				// An open dialog waits for the user, so the app is as settled as it gets.
+				double waited = (DateTime.UtcNow - started).TotalSeconds;
+				if (dialogs.Count == 0 && (context.Pending > 0 ? waited < 30 : UserDialogs.Instance.IsLoading && waited < 5))
 					continue;
 				break;
 			}
