@@ -237,7 +237,7 @@ namespace PhoneStandIn
 				}
 				return rows;
 			case StackLayout stack when stack.Orientation == StackOrientation.Horizontal:
-				return Tappable(stack, new[] { string.Join("  ", stack.Children.SelectMany(Render)) });
+				return Tappable(stack, new[] { string.Join("  ", stack.Children.SelectMany(Render)) }.Where(line => line != ""));
 			case Layout<View> layout:
 				return Tappable(layout, layout.Children.SelectMany(Render).ToList());
 			}
