@@ -154,7 +154,6 @@ namespace PhoneStandIn
 		{
 			try {
 				action();
-				Sync();
 			} catch (Exception e) {
 				Screen.WriteLine("The app stopped: " + e.Message);
 				Closed = true;
