@@ -17,6 +17,7 @@ namespace EmergencyAlert
 		/// AllAlerts holds the active alerts, FilteredAlerts the ones the search bar lets through.
 		/// </summary>
 		AlertsViewModel ViewModel;
+		EventHandler<PushDataEventArgs> NotificationReceived;
 
 		public AlertPage ()
 		{
@@ -25,8 +26,8 @@ namespace EmergencyAlert
 			NavigationPage.SetHasNavigationBar (this, false);
 			ViewModel = new AlertsViewModel ();
 			BindingContext = ViewModel;
-			// A push notice reloads the list as well as the title bar's count.
-			CrossFirebasePushNotification.Current.OnNotificationReceived += async (s, p) => {
+			// While the page is shown, a push notice reloads the list as well as the title bar's count.
+			NotificationReceived = async (s, p) => {
 				try {
 					await LoadAlerts ();
 				} catch (Exception) {
@@ -36,8 +37,15 @@ namespace EmergencyAlert
 
 		protected async override void OnAppearing ()
 		{
+			CrossFirebasePushNotification.Current.OnNotificationReceived += NotificationReceived;
 			await LoadAlerts ();
 			base.OnAppearing ();
+		}
+
+		protected override void OnDisappearing ()
+		{
+			CrossFirebasePushNotification.Current.OnNotificationReceived -= NotificationReceived;
+			base.OnDisappearing ();
 		}
 
 		/// <summary>

@@ -95,7 +95,7 @@ namespace EmergencyAlert
                             else if (DateTime.Compare(a.lastUpdated, alert.lastUpdated) > 0)
                             {
                                 await App.Database.ExecuteAsync("UPDATE [Alert] SET isRead=?, onsetDateTime=?, expires=?, lastUpdated=?, statusbool=? WHERE Id=?",
-                                   true, a.onsetDateTime, a.expires, a.lastUpdated, a.statusbool, a.id);
+                                   false, a.onsetDateTime, a.expires, a.lastUpdated, a.statusbool, a.id);
                             }
                         }
                     }

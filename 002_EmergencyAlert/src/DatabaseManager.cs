@@ -48,9 +48,9 @@ namespace EmergencyAlert {
 
         // Retrieves NotificationAlert Badge number
         public Task<List<Alert>> GetUnreadAlertsAsync (DateTime installDatetime) {
-            // Filters on isRead being true together with the install-time cutoff, so the badge
+            // Filters on isRead being false together with the install-time cutoff, so the badge
             // count depends on the flag CreateAlertAsync sets.
-            return database.Table<Alert> ().Where (al => al.lastUpdated > installDatetime && al.isRead == true).ToListAsync ();
+            return database.Table<Alert> ().Where (al => al.lastUpdated > installDatetime && al.isRead == false).ToListAsync ();
         }
 
         // Retrieves Alert detail
@@ -91,10 +91,10 @@ namespace EmergencyAlert {
 
         // Populates Alert(s) to the local DB
         public Task<int> CreateAlertAsync (Alert alert) {
-            // Flag as read once it gets saved
-            alert.isRead = true;
+            // Flag as unread once it gets saved
+            alert.isRead = false;
 
-            // The alert passed in is changed by the caller's reference, so isRead stays true on
+            // The alert passed in is changed by the caller's reference, so isRead stays false on
             // that object after the call.
             return database.InsertAsync (alert);
         }

@@ -26,7 +26,7 @@ namespace EmergencyAlert
 		{
 			// A stored preference wins over the device language; null means the user never picked
 			// one.
-			string prelang = CrossSettings.Current.GetValueOrDefault(PREFERRED_LANGUAGE, null);
+			string prelang = CrossSettings.Current.GetValueOrDefault<string>(PREFERRED_LANGUAGE, null);
 			if (prelang != null) {
 				cachedLanguage = prelang;
 			} else {

@@ -11,6 +11,7 @@ namespace EmergencyAlert
     public partial class NewsDetailPage : ContentPage
     {
         NewsViewModel CurrentNewsVm;
+        EventHandler<PushDataEventArgs> NotificationReceived;
         public NewsDetailPage(NewsViewModel news)
         {
             InitializeComponent();
@@ -26,8 +27,9 @@ namespace EmergencyAlert
                     ShareBtnClicked();
                 })
             });
-            // Like the list page, this adds one more handler for each detail page that is built.
-            CrossFirebasePushNotification.Current.OnNotificationReceived += async (s, p) =>
+            // Like the list page, the handler is on the push service only while the page is shown,
+            // so a closed page is not kept alive and fetches nothing.
+            NotificationReceived = async (s, p) =>
             {
                 try
                 {
@@ -42,9 +44,16 @@ namespace EmergencyAlert
 
         protected async override void OnAppearing()
         {
+            CrossFirebasePushNotification.Current.OnNotificationReceived += NotificationReceived;
             await BusinessLogic.SharedInstance().FetchAlertsAsync();
             TitleBar.Refresh().DoNotWait();
             base.OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            CrossFirebasePushNotification.Current.OnNotificationReceived -= NotificationReceived;
+            base.OnDisappearing();
         }
 
         void init()

@@ -27,6 +27,7 @@ namespace EmergencyAlert
         /// into the filtered results.
         /// </summary>
         bool IsSearching;
+        EventHandler<PushDataEventArgs> NotificationReceived;
         public NewsPage()
         {
             InitializeComponent();
@@ -45,10 +46,10 @@ namespace EmergencyAlert
                 GetAllNews().DoNotWait();
                 newsListView.IsRefreshing = false;
             });
-            // Each page built adds its own handler, so one push notice runs the alert fetch once
-            // for every live page; any exception is dropped so that it cannot escape the async
-            // void handler.
-            CrossFirebasePushNotification.Current.OnNotificationReceived += async (s, p) =>
+            // The handler is on the push service only while the page is shown, so one push notice
+            // runs the alert fetch once for the page on screen; any exception is dropped so that it
+            // cannot escape the async void handler.
+            NotificationReceived = async (s, p) =>
             {
                 try
                 {
@@ -68,6 +69,7 @@ namespace EmergencyAlert
 		/// </summary>
 		protected async override void OnAppearing()
 		{
+            CrossFirebasePushNotification.Current.OnNotificationReceived += NotificationReceived;
             await BusinessLogic.SharedInstance().FetchAlertsAsync();
             TitleBar.Refresh().DoNotWait();
             if (ViewModel.FilteredNews.Count() == 0)
@@ -76,6 +78,11 @@ namespace EmergencyAlert
                 GetAllNews().DoNotWait();
             }
 			base.OnAppearing();
+		}
+		protected override void OnDisappearing()
+		{
+            CrossFirebasePushNotification.Current.OnNotificationReceived -= NotificationReceived;
+			base.OnDisappearing();
 		}
         /// <summary>
         /// Loads all news and shows one page of Constant.Limit items, starting at RecordCount. A

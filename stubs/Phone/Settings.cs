@@ -13,7 +13,6 @@ namespace Plugin.Settings.Abstractions
 	public interface ISettings
 	{
 		T GetValueOrDefault<T>(string key, T defaultValue);
-		string GetValueOrDefault(string key, string defaultValue);
 		bool AddOrUpdateValue<T>(string key, T value);
 	}
 }
@@ -45,11 +44,6 @@ namespace Plugin.Settings
 					? (T)Convert.ChangeType(stored, typeof(T), CultureInfo.InvariantCulture)
 					: defaultValue;
 			}
-		}
-
-		public string GetValueOrDefault(string key, string defaultValue)
-		{
-			return GetValueOrDefault<string>(key, defaultValue);
 		}
 
 		public bool AddOrUpdateValue<T>(string key, T value)

@@ -39,6 +39,11 @@ namespace EmergencyAlert.Tests
 			var sent = Installed().AddMinutes(1);
 			PostAlert(1, "Flood", sent, ",\"expires\":\"2030-01-01T00:00:00Z\"");
 			Run(() => Logic.FetchAlertsAsync());
+			var stored = Run(() => Logic.GetAlertByIdAsync(1));
+			stored.isRead = true;
+			Logic.UpdateAnAlert(stored);
+			System.Threading.Thread.Sleep(200); // UpdateAnAlert is not awaited
+			Assert.Equal(0, Run(() => Logic.GetNotificationsCount()));
 
 			PostAlert(1, "Flood", sent, ",\"expires\":\"2031-01-01T00:00:00Z\"", "PUT");
 			Run(() => Logic.FetchAlertsAsync());
@@ -47,6 +52,7 @@ namespace EmergencyAlert.Tests
 			PostAlert(1, "Flood", sent.AddMinutes(1), ",\"expires\":\"2032-01-01T00:00:00Z\"", "PUT");
 			Run(() => Logic.FetchAlertsAsync());
 			Assert.Equal(2032, Run(() => Logic.GetAlertByIdAsync(1)).expires.Value.Year);
+			Assert.Equal(1, Run(() => Logic.GetNotificationsCount())); // a changed alert is unread again
 		}
 
 		[Fact]

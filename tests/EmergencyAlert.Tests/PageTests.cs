@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Acr.UserDialogs;
 using Xunit;
 
@@ -92,6 +94,7 @@ namespace EmergencyAlert.Tests
 		[Fact]
 		public void PushFetchesNewAlertsIntoTheListAndTheTitleBarCount()
 		{
+			PostNews(1);
 			Launch();
 			Assert.StartsWith("Menu | *ALERT* | News\n*ALERT*\n", Screen);
 			PostAlert(1, "Flood warning", DateTime.UtcNow.AddSeconds(1));
@@ -102,6 +105,20 @@ namespace EmergencyAlert.Tests
 			Assert.Contains("*News*  1\n", Screen);
 			PostAlert(2, "Storm alert", DateTime.UtcNow.AddSeconds(1));
 			Assert.Contains("*News*  2\n", Do("push"));
+
+			// Only the page on screen fetches: not the alerts tab behind it, nor a closed detail page.
+			Do("tap Headline 01");
+			Do("tap <");
+			var log = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut(log);
+			try {
+				Do("push");
+				System.Threading.Thread.Sleep(200); // the server logs a request after answering it
+			} finally {
+				Console.SetOut(console);
+			}
+			Assert.Single(Regex.Matches(log.ToString(), "GET /api/Alerts"));
 		}
 
 		[Fact]
