@@ -127,7 +127,8 @@ namespace EmergencyAlert
                 {
                     return null;
                 }
-                return await App.Database.GetActiveAlertsAsync(installation.created);
+                // Alert times are stored in UTC, so the install time is compared in UTC too.
+                return await App.Database.GetActiveAlertsAsync(installation.created.ToUniversalTime());
             }
             catch (Exception)
             {
@@ -192,7 +193,7 @@ namespace EmergencyAlert
                 {
                     return 0;
                 }
-                var result = await App.Database.GetUnreadAlertsAsync(installation.created);
+                var result = await App.Database.GetUnreadAlertsAsync(installation.created.ToUniversalTime());
 
                 if (result != null)
                 {

@@ -21,15 +21,24 @@ namespace EmergencyAlert.Tests
 		[Fact]
 		public void FetchAsksOnlyForAlertsSentAfterTheInstallationAndStoresNewOnes()
 		{
-			Launch();
-			var installed = Installed();
-			PostAlert(1, "Before install", installed.AddMinutes(-1));
-			PostAlert(2, "After install", installed.AddMinutes(1));
+			// On a phone ahead of UTC, as in France: the install time is kept in local time.
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "Europe/Paris");
+			TimeZoneInfo.ClearCachedData();
+			try {
+				Launch();
+				var installed = Installed();
+				PostAlert(1, "Before install", installed.AddMinutes(-1));
+				PostAlert(2, "After install", installed.AddMinutes(1));
 
-			var fetched = Run(() => Logic.FetchAlertsAsync());
-			Assert.Equal("After install", Assert.Single(fetched).headline);
-			Assert.Equal("After install", Assert.Single(Run(() => Logic.GetAlertsAsync())).headline);
-			Assert.Equal(1, Run(() => Logic.GetNotificationsCount()));
+				var fetched = Run(() => Logic.FetchAlertsAsync());
+				Assert.Equal("After install", Assert.Single(fetched).headline);
+				Assert.Equal("After install", Assert.Single(Run(() => Logic.GetAlertsAsync())).headline);
+				Assert.Equal(1, Run(() => Logic.GetNotificationsCount()));
+			} finally {
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+			}
 		}
 
 		[Fact]
