@@ -117,15 +117,7 @@ namespace EmergencyAlert.Tests
 		[Fact]
 		public void RegisteringKeepsTheFirstInstallTimeAndSendsTheTokenToTheServer()
 		{
-			var log = new StringWriter();
-			var console = Console.Out;
-			Console.SetOut(log);
-			try {
-				Launch();
-			} finally {
-				Console.SetOut(console);
-			}
-			Assert.Matches("registerDevice Android [0-9a-f]{32}", log.ToString());
+			Assert.Matches("registerDevice Android [0-9a-f]{32}", ServerLog(() => Launch()));
 			var first = Run(() => App.Database.GetInstallationDetailsAsync());
 
 			var registered = Run(() => Logic.RegisterDevice("token-2"));

@@ -49,6 +49,22 @@ namespace EmergencyAlert.Tests
 			return Screen = Phone.Do(command);
 		}
 
+		/// <summary>
+		/// Runs the action and gives what the stand-in server logged meanwhile.
+		/// </summary>
+		protected static string ServerLog(Action action)
+		{
+			var log = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut(log);
+			try {
+				action();
+			} finally {
+				Console.SetOut(console);
+			}
+			return log.ToString();
+		}
+
 		protected static T Run<T>(Func<Task<T>> call)
 		{
 			return Task.Run(call).GetAwaiter().GetResult();

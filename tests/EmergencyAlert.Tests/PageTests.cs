@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Acr.UserDialogs;
@@ -109,16 +108,11 @@ namespace EmergencyAlert.Tests
 			// Only the page on screen fetches: not the alerts tab behind it, nor a closed detail page.
 			Do("tap Headline 01");
 			Do("tap <");
-			var log = new StringWriter();
-			var console = Console.Out;
-			Console.SetOut(log);
-			try {
+			string log = ServerLog(() => {
 				Do("push");
 				System.Threading.Thread.Sleep(200); // the server logs a request after answering it
-			} finally {
-				Console.SetOut(console);
-			}
-			Assert.Single(Regex.Matches(log.ToString(), "GET /api/Alerts"));
+			});
+			Assert.Single(Regex.Matches(log, "GET /api/Alerts"));
 		}
 
 		[Fact]
