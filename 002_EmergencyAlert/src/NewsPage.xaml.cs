@@ -170,23 +170,23 @@ namespace EmergencyAlert
                 IsSearching = false;
                 // The new list is a copy of FilteredNews, so LoadMore adding to FilteredNews does
                 // not change it.
-                var censors = new ObservableCollection<NewsViewModel>();
+                var newsList = new ObservableCollection<NewsViewModel>();
 
-                foreach (NewsViewModel c in ViewModel.FilteredNews)
+                foreach (NewsViewModel news in ViewModel.FilteredNews)
                 {
-                    censors.Add(c);
+                    newsList.Add(news);
 
                 }
-                SetResultValue(censors.Count());
-                Binding itemSourceBinding1 = new Binding();
-                itemSourceBinding1.Source = censors;
-                newsListView.SetBinding(ListView.ItemsSourceProperty, itemSourceBinding1);
+                SetResultValue(newsList.Count());
+                Binding itemSourceBinding = new Binding();
+                itemSourceBinding.Source = newsList;
+                newsListView.SetBinding(ListView.ItemsSourceProperty, itemSourceBinding);
                 ViewModel.ShowNoResult = false;
             }
             else
             {
                 IsSearching = true;
-                var censusFilteredByName = ViewModel.AllNews.Select(n => new NewsViewModel(n)).Where(
+                var newsFilteredBySearch = ViewModel.AllNews.Select(n => new NewsViewModel(n)).Where(
                     
                   res => res.NewsContent.ToLower().Contains(newsSearchBar.Text.ToLower())
 
@@ -194,13 +194,13 @@ namespace EmergencyAlert
 
                 // The search results are sorted oldest first, which is the opposite of the
                 // newest-first order used by the paged list.
-                censusFilteredByName = censusFilteredByName.OrderBy(order => order.LastUpdate).ToList();
-                var censors = new ObservableCollection<NewsViewModel>(censusFilteredByName);
-                SetResultValue(censors.Count());
+                newsFilteredBySearch = newsFilteredBySearch.OrderBy(n => n.LastUpdate).ToList();
+                var newsList = new ObservableCollection<NewsViewModel>(newsFilteredBySearch);
+                SetResultValue(newsList.Count());
                 Binding itemSourceBinding = new Binding();
-                itemSourceBinding.Source = censors;
+                itemSourceBinding.Source = newsList;
                 newsListView.SetBinding(ListView.ItemsSourceProperty, itemSourceBinding);
-                ViewModel.ShowNoResult = censusFilteredByName.Count() == 0 ? true : false;
+                ViewModel.ShowNoResult = newsFilteredBySearch.Count() == 0;
             }
         }
         /// <summary>
