@@ -57,13 +57,11 @@ namespace EmergencyAlert
 
 		public string Localize(string key, string comment)
 		{
-			string lang = this.cachedLanguage;
-
 			// Built on every call; the base name must match the embedded resource namespace or
 			// lookups fail.
 			var resource = new ResourceManager("EmergencyAlert.i18n.AppResources", typeof(LanguageManager).GetTypeInfo().Assembly);
 
-			return resource.GetString(key, new CultureInfo(lang));
+			return resource.GetString(key, new CultureInfo(cachedLanguage));
 		}
 
 

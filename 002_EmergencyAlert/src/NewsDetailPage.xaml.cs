@@ -19,7 +19,7 @@ namespace EmergencyAlert
             CurrentNewsVm = news;
             BindingContext = CurrentNewsVm;
             // ImageUrl equal to SERVER_URL means the news item had no image path of its own.
-            CurrentNewsVm.ImageVisible = CurrentNewsVm.ImageUrl != Constant.SERVER_URL ? true : false;
+            CurrentNewsVm.ImageVisible = CurrentNewsVm.ImageUrl != Constant.SERVER_URL;
             ShareClicked.GestureRecognizers.Add(new TapGestureRecognizer()
             {
                 Command = new Command(() =>
