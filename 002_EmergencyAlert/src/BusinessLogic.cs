@@ -87,12 +87,12 @@ namespace EmergencyAlert
                     {
                         foreach (Alert a in alerts)
                         {
-                            var alert = await App.Database.GetAlertByIdAsync(a.id);
-                            if (alert == null)
+                            var storedAlert = await App.Database.GetAlertByIdAsync(a.id);
+                            if (storedAlert == null)
                             {
                                 await App.Database.CreateAlertAsync(a);
                             }
-                            else if (DateTime.Compare(a.lastUpdated, alert.lastUpdated) > 0)
+                            else if (DateTime.Compare(a.lastUpdated, storedAlert.lastUpdated) > 0)
                             {
                                 await App.Database.ExecuteAsync("UPDATE [Alert] SET isRead=?, onsetDateTime=?, expires=?, lastUpdated=?, statusbool=? WHERE Id=?",
                                    false, a.onsetDateTime, a.expires, a.lastUpdated, a.statusbool, a.id);

@@ -41,9 +41,9 @@ namespace EmergencyAlert
 		/// </summary>
 		public async void OnCancel(object sender, EventArgs e)
 		{
-			bool val = await DisplayAlert("Warning", "The Application will now close.", i18n.AppResources.OK, i18n.AppResources.CANCEL);
+			bool close = await DisplayAlert("Warning", "The Application will now close.", i18n.AppResources.OK, i18n.AppResources.CANCEL);
 			// Only the first button (OK) closes the app; Cancel leaves the disclaimer showing.
-			if (val) {
+			if (close) {
 				DependencyService.Get<ICloseApp> ().CloseApplication ();
 			}
 		}
