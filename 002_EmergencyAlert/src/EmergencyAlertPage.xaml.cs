@@ -16,7 +16,7 @@ namespace EmergencyAlert
 			// Starts on the alert tab at index 1, not the menu tab at index 0.
 			CurrentPage = Children[1];
 
-			if (Device.RuntimePlatform == "Android") {
+			if (Device.RuntimePlatform == Device.Android) {
 				BarTextColor = Color.White;
 				BarTheme = BarThemeTypes.DarkWithAlpha;
 			}
@@ -28,14 +28,14 @@ namespace EmergencyAlert
 			// The menu tab has no content; selecting it opens a modal menu instead.
 			if (CurrentPage == MenuTab) {
 
-				var moreVm = new MenuViewModel () {
+				var menuVm = new MenuViewModel () {
 					CurrentMenuIndex = getCurrentMenuIndex (lastPage)
 				};
 						
-				moreVm.MenuItemClicked += OnMenuItemClicked;
+				menuVm.MenuItemClicked += OnMenuItemClicked;
 
 				MenuPage menuPage = new MenuPage ();
-				menuPage.BindingContext = moreVm;
+				menuPage.BindingContext = menuVm;
 				// Not awaited; errors from the push surface outside this try block.
 				Navigation.PushModalAsync (menuPage);
 
